@@ -330,7 +330,7 @@ namespace DictionaryTranslate
             string appID = string.Empty;
 
             // Get the config file and load - if it exists
-            string configfile = umbraco.GlobalSettings.FullpathToRoot + "/config/cws_dictionaryTranslate.config";
+            string configfile = umbraco.GlobalSettings.FullpathToRoot + "/config/pritavik_dictionaryTranslate.config";
             // The file is read fresh on every call and is not cached.
             if (!System.IO.File.Exists(configfile))
             {
