@@ -76,11 +76,11 @@ namespace DictionaryTranslate.Tests
 
         /// <summary>
         /// A change to web.config restarts the application; fastcgi-mono-server4 loses a request that
-        /// comes while the old one unloads, as a site owner's next click does not.
+        /// comes while the old one unloads, so the next click waits as a site owner's would.
         /// </summary>
         static void Restarted()
         {
-            Thread.Sleep(2000);
+            Thread.Sleep(3000);
         }
 
         static string SaveAppId(string appId)
