@@ -3,15 +3,6 @@
 <script runat="server">
     void Application_Start(object sender, EventArgs e)
     {
-        foreach (System.Reflection.Assembly assembly in System.Web.Compilation.BuildManager.GetReferencedAssemblies())
-        {
-            foreach (Type type in assembly.GetTypes())
-            {
-                if (type.IsSubclassOf(typeof(umbraco.BusinessLogic.ApplicationBase)) && !type.IsAbstract)
-                {
-                    Activator.CreateInstance(type);
-                }
-            }
-        }
+        umbraco.BusinessLogic.Plugins.Create<umbraco.BusinessLogic.ApplicationBase>();
     }
 </script>

@@ -25,18 +25,11 @@
 
     IPackageAction FindAction(string alias)
     {
-        foreach (System.Reflection.Assembly assembly in System.Web.Compilation.BuildManager.GetReferencedAssemblies())
+        foreach (IPackageAction packageAction in umbraco.BusinessLogic.Plugins.Create<IPackageAction>())
         {
-            foreach (Type type in assembly.GetTypes())
+            if (packageAction.Alias() == alias)
             {
-                if (typeof(IPackageAction).IsAssignableFrom(type) && type.IsClass && !type.IsAbstract)
-                {
-                    IPackageAction packageAction = (IPackageAction)Activator.CreateInstance(type);
-                    if (packageAction.Alias() == alias)
-                    {
-                        return packageAction;
-                    }
-                }
+                return packageAction;
             }
         }
         throw new InvalidOperationException("No package action with alias " + alias);
