@@ -136,9 +136,12 @@ namespace DictionaryTranslate
                         // if it already exists - we just need to add this as a node
                         XmlNode webConfigAddbasicHttpBindingInternalNode = xmlData.SelectSingleNode("//binding");
                         // A basicHttpBinding list already exists, so only the binding element is
-                        // added. Nothing checks for a binding with the same name, so running
-                        // Execute twice leaves two binding entries.
-                        updatedWebConfig.SelectSingleNode("//system.serviceModel/bindings/basicHttpBinding").AppendChild(updatedWebConfig.ImportNode(webConfigAddbasicHttpBindingInternalNode, true));
+                        // added, unless a binding with the same name is already there (a second
+                        // install), as a duplicate name makes the configuration invalid.
+                        if (updatedWebConfig.SelectSingleNode("//system.serviceModel/bindings/basicHttpBinding/binding [@name='" + webConfigAddbasicHttpBindingInternalNode.Attributes["name"].Value + "']") == null)
+                        {
+                            updatedWebConfig.SelectSingleNode("//system.serviceModel/bindings/basicHttpBinding").AppendChild(updatedWebConfig.ImportNode(webConfigAddbasicHttpBindingInternalNode, true));
+                        }
 
                         addSystemServiceModelBlock1Success = true;
                     }
@@ -157,9 +160,12 @@ namespace DictionaryTranslate
                     {
                         // if it already exists - we just need to add this as a node
                         XmlNode webConfigAddClientInternalNode = xmlData.SelectSingleNode("//endpoint");
-                        // Like the binding branch, this appends the endpoint without checking its
-                        // name first. Repeat installs can therefore duplicate the endpoint.
-                        updatedWebConfig.SelectSingleNode("//system.serviceModel/client").AppendChild(updatedWebConfig.ImportNode(webConfigAddClientInternalNode, true));
+                        // Like the binding branch, an endpoint whose name is already there is not
+                        // added again.
+                        if (updatedWebConfig.SelectSingleNode("//system.serviceModel/client/endpoint [@name='" + webConfigAddClientInternalNode.Attributes["name"].Value + "']") == null)
+                        {
+                            updatedWebConfig.SelectSingleNode("//system.serviceModel/client").AppendChild(updatedWebConfig.ImportNode(webConfigAddClientInternalNode, true));
+                        }
 
                         addSystemServiceModelBlock2Success = true;
                     }

@@ -23,11 +23,16 @@ namespace DictionaryTranslate
     {
         /// <summary>
         /// This is kept from the page Load event so the click handler can find the panel again.
+        /// It is kept per thread, as one instance serves every request and a request's Load and
+        /// click run on its own thread.
         /// </summary>
-        private umbracoPage _pageReference;
+        [ThreadStatic]
+        private static umbracoPage _pageReference;
 
-        private string _textToTranslate;
-        private string _OriginalLangCode;
+        [ThreadStatic]
+        private static string _textToTranslate;
+        [ThreadStatic]
+        private static string _OriginalLangCode;
 
         /// <summary>
         /// This is hooked to the static umbracoPage.Load event, so every back-office master page
@@ -218,8 +223,8 @@ namespace DictionaryTranslate
                                     // hadn't been requested for translation - this is BAD!
 
                                     _textToTranslate = item.languageTextToTranslate;
-                                    // These are instance fields, so they are only valid within
-                                    // this click. They are overwritten on the next translation.
+                                    // These fields are per thread, so they are only valid within
+                                    // this click. They are overwritten on the thread's next translation.
                                     _OriginalLangCode = item.languageCode;
                                 }
                             }
@@ -268,6 +273,7 @@ namespace DictionaryTranslate
                 // getAppID runs again for every target language, so the config file is re-read
                 // once per translated field.
                 result = lsc.Translate(getAppID(), textToTranslate, originalLanguage, translatedLanguage);
+                lsc.Close();
             }
             catch (Exception ex)
             {
@@ -348,10 +354,9 @@ namespace DictionaryTranslate
                 XmlNode root = conf.DocumentElement;
 
                 // get the value - its set by default with "appID" as a key.
-                appID = root.SelectSingleNode("appID").Attributes.GetNamedItem("key").Value;
+                appID = root.SelectSingleNode("appID")?.Attributes.GetNamedItem("key")?.Value ?? string.Empty;
 
-                // If the appID element or its key attribute is missing, SelectSingleNode or
-                // GetNamedItem returns null and .Value throws instead of reaching this check.
+                // A missing appID element or key attribute counts as an empty AppID.
                 if (appID == string.Empty)
                 {
                     ShowSpeechBubble("error", "No AppID found", "No AppID can be found in the config file");

@@ -55,15 +55,17 @@ namespace DictionaryTranslate.Tests
         [InlineData("<system.serviceModel />")]
         [InlineData("<system.serviceModel><bindings /><client><endpoint name='other' /></client></system.serviceModel>")]
         [InlineData("<system.serviceModel><bindings><basicHttpBinding><binding name='other' /></basicHttpBinding></bindings></system.serviceModel>")]
-        public void Execute_AddsTheBindingAndEndpointToWhatIsThere(string serviceModel)
+        public void Execute_AddsTheBindingAndEndpointOnceToWhatIsThere(string serviceModel)
         {
             WebConfig(serviceModel);
 
+            Assert.True(packageAction.Execute("DictionaryTranslate", action));
             Assert.True(packageAction.Execute("DictionaryTranslate", action));
 
             XmlDocument config = WebConfig();
             Assert.Single(config.SelectNodes("//system.serviceModel"));
             Assert.Single(config.SelectNodes(Binding));
+            Assert.Single(config.SelectNodes(Endpoint));
             Assert.Equal("http://api.microsofttranslator.com/v1/Soap.svc", ((XmlElement)config.SelectSingleNode(Endpoint)).GetAttribute("address"));
             Assert.Equal(serviceModel.Contains("other") ? 1 : 0, config.SelectNodes("//*[@name='other']").Count);
         }

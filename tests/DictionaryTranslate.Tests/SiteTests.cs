@@ -6,6 +6,7 @@ using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace DictionaryTranslate.Tests
@@ -155,6 +156,22 @@ namespace DictionaryTranslate.Tests
             Assert.Equal("hello the world", Field(page, 1));
             Assert.Equal("bonjour le monde", Field(page, 2));
             Assert.Equal("hallo der welt", Field(page, 3));
+        }
+
+        [Fact]
+        public void Translate_EditorsAtOnce_EachGetsTheirOwnItemTranslated()
+        {
+            Installed();
+            // Mono's configuration reading is not thread-safe on the first read after a restart.
+            Translate("hello", "", "");
+            string[] pages = new string[8];
+
+            Parallel.For(0, pages.Length, i => pages[i] = i % 2 == 0 ? Translate("hello", "", "") : Translate("", "chat", ""));
+
+            for (int i = 0; i < pages.Length; i++)
+            {
+                Assert.Equal(i % 2 == 0 ? new[] { "hello", "bonjour", "hallo" } : new[] { "cat", "chat", "katze" }, new[] { Field(pages[i], 1), Field(pages[i], 2), Field(pages[i], 3) });
+            }
         }
 
         [Theory]
