@@ -298,26 +298,20 @@ namespace DictionaryTranslate
             switch (iconType)
             {
                 case "success":
-                    // The "as" cast gives null when the current handler is not a BasePage, and
-                    // speechBubble then throws a NullReferenceException.
-                    umbraco.BasePages.BasePage baseP = (umbraco.BasePages.BasePage)System.Web.HttpContext.Current.Handler as umbraco.BasePages.BasePage;
-                    baseP.speechBubble(umbraco.BasePages.BasePage.speechBubbleIcon.success, title, message);
+                    // The cast throws when the current handler is not a BasePage.
+                    ((umbraco.BasePages.BasePage)System.Web.HttpContext.Current.Handler).speechBubble(umbraco.BasePages.BasePage.speechBubbleIcon.success, title, message);
                     break;
                 case "error":
-                    umbraco.BasePages.BasePage baseP1 = (umbraco.BasePages.BasePage)System.Web.HttpContext.Current.Handler as umbraco.BasePages.BasePage;
-                    baseP1.speechBubble(umbraco.BasePages.BasePage.speechBubbleIcon.error, title, message);
+                    ((umbraco.BasePages.BasePage)System.Web.HttpContext.Current.Handler).speechBubble(umbraco.BasePages.BasePage.speechBubbleIcon.error, title, message);
                     break;
                 case "info":
-                    umbraco.BasePages.BasePage baseP2 = (umbraco.BasePages.BasePage)System.Web.HttpContext.Current.Handler as umbraco.BasePages.BasePage;
-                    baseP2.speechBubble(umbraco.BasePages.BasePage.speechBubbleIcon.info, title, message);
+                    ((umbraco.BasePages.BasePage)System.Web.HttpContext.Current.Handler).speechBubble(umbraco.BasePages.BasePage.speechBubbleIcon.info, title, message);
                     break;
                 case "save":
-                    umbraco.BasePages.BasePage baseP3 = (umbraco.BasePages.BasePage)System.Web.HttpContext.Current.Handler as umbraco.BasePages.BasePage;
-                    baseP3.speechBubble(umbraco.BasePages.BasePage.speechBubbleIcon.save, title, message);
+                    ((umbraco.BasePages.BasePage)System.Web.HttpContext.Current.Handler).speechBubble(umbraco.BasePages.BasePage.speechBubbleIcon.save, title, message);
                     break;
                 case "warning":
-                    umbraco.BasePages.BasePage baseP4 = (umbraco.BasePages.BasePage)System.Web.HttpContext.Current.Handler as umbraco.BasePages.BasePage;
-                    baseP4.speechBubble(umbraco.BasePages.BasePage.speechBubbleIcon.warning, title, message);
+                    ((umbraco.BasePages.BasePage)System.Web.HttpContext.Current.Handler).speechBubble(umbraco.BasePages.BasePage.speechBubbleIcon.warning, title, message);
                     break;
             }
         }
