@@ -60,10 +60,10 @@ namespace DictionaryTranslate
         public bool Execute(string packageName, XmlNode xmlData)
         {
             // boolean variable to show if the adding of all the service model elements was successful - false by default
-            bool addSystemServiceModelBlock1Success = false;
-            // Each flag covers one half of the configuration: block 1 is the binding and block 2
-            // is the client endpoint. Execute returns true only when both are set.
-            bool addSystemServiceModelBlock2Success = false;
+            bool addSystemServiceModelBindingSuccess = false;
+            // Each flag covers one half of the configuration, the binding or the client
+            // endpoint. Execute returns true only when both are set.
+            bool addSystemServiceModelEndpointSuccess = false;
 
             // MapPath needs a live HttpContext, so this action can only run inside a web request.
             // Outside one, HttpContext.Current is null and the exception escapes, because this
@@ -96,10 +96,10 @@ namespace DictionaryTranslate
                     /*** SECTION 02 ***/
                     // passed the future stage of the flow control so we know we have "really" added the service model
                     // node too
-                    addSystemServiceModelBlock2Success = true;
+                    addSystemServiceModelEndpointSuccess = true;
                     // Both flags are set here because appending the whole imported section adds
                     // the bindings and the client in one step.
-                    addSystemServiceModelBlock1Success = true;
+                    addSystemServiceModelBindingSuccess = true;
                 }
                 else
                 {
@@ -117,7 +117,7 @@ namespace DictionaryTranslate
 
                         // The flag is set right after the append and does not look at the result.
                         // Any failure throws to the catch instead, which returns false.
-                        addSystemServiceModelBlock1Success = true;
+                        addSystemServiceModelBindingSuccess = true;
                     }
 
                     /*** SECTION 04 ***/
@@ -129,7 +129,7 @@ namespace DictionaryTranslate
                         // whole basicHttpBinding element is appended under it.
                         updatedWebConfig.SelectSingleNode("//system.serviceModel/bindings").AppendChild(updatedWebConfig.ImportNode(webConfigAddbasicHttpBindingNode, true));
 
-                        addSystemServiceModelBlock1Success = true;
+                        addSystemServiceModelBindingSuccess = true;
                     }
                     else
                     {
@@ -143,7 +143,7 @@ namespace DictionaryTranslate
                             updatedWebConfig.SelectSingleNode("//system.serviceModel/bindings/basicHttpBinding").AppendChild(updatedWebConfig.ImportNode(webConfigAddbasicHttpBindingInternalNode, true));
                         }
 
-                        addSystemServiceModelBlock1Success = true;
+                        addSystemServiceModelBindingSuccess = true;
                     }
                     /*** SECTION 05 ***/
                     if (updatedWebConfig.SelectSingleNode("//system.serviceModel/client") == null)
@@ -154,7 +154,7 @@ namespace DictionaryTranslate
                         // existing bindings section does not stop the endpoint being added.
                         updatedWebConfig.SelectSingleNode("//system.serviceModel").AppendChild(updatedWebConfig.ImportNode(webConfigAddClientNode, true));
 
-                        addSystemServiceModelBlock2Success = true;
+                        addSystemServiceModelEndpointSuccess = true;
                     }
                     else
                     {
@@ -167,7 +167,7 @@ namespace DictionaryTranslate
                             updatedWebConfig.SelectSingleNode("//system.serviceModel/client").AppendChild(updatedWebConfig.ImportNode(webConfigAddClientInternalNode, true));
                         }
 
-                        addSystemServiceModelBlock2Success = true;
+                        addSystemServiceModelEndpointSuccess = true;
                     }
                 }
 
@@ -176,7 +176,7 @@ namespace DictionaryTranslate
 
                 // Both flags are set on every path that reaches Save, so when Save succeeds this
                 // returns true. A failure before or during Save lands in the catch.
-                if (addSystemServiceModelBlock1Success && addSystemServiceModelBlock2Success)
+                if (addSystemServiceModelBindingSuccess && addSystemServiceModelEndpointSuccess)
                 {
                     return true;
                 }
@@ -216,10 +216,10 @@ namespace DictionaryTranslate
         public bool Undo(string packageName, XmlNode xmlData)
         {
             // boolean variable to show if the adding of all the service model elements was successful - false by default
-            bool removeSystemServiceModelBlock1Success = false;
+            bool removeSystemServiceModelBindingSuccess = false;
             // Undo treats a missing node as already removed, so both flags end up true on every
             // path that reaches Save.
-            bool removeSystemServiceModelBlock2Success = false;
+            bool removeSystemServiceModelEndpointSuccess = false;
 
             // As in Execute, this line is outside the try and depends on HttpContext.Current being
             // present.
@@ -261,12 +261,12 @@ namespace DictionaryTranslate
                     updatedWebConfig.SelectSingleNode("//system.serviceModel/bindings/basicHttpBinding").RemoveChild(webConfigServiceModelBindingNode);
 
                     // declare as true so the overall removal outcome will still be successful
-                    removeSystemServiceModelBlock1Success = true;
+                    removeSystemServiceModelBindingSuccess = true;
                 }
                 else
                 {
                     // the node didn't exist in the first place
-                    removeSystemServiceModelBlock1Success = true;
+                    removeSystemServiceModelBindingSuccess = true;
                 }
 
                 // Get the value of the endpoint we have just added
@@ -281,12 +281,12 @@ namespace DictionaryTranslate
                     updatedWebConfig.SelectSingleNode("//system.serviceModel/client").RemoveChild(webConfigServiceModelEndpointNode);
 
                     // declare as true so the overall removal outcome will still be successful
-                    removeSystemServiceModelBlock2Success = true;
+                    removeSystemServiceModelEndpointSuccess = true;
                 }
                 else
                 {
                     // the node didn't exist in the first place
-                    removeSystemServiceModelBlock2Success = true;
+                    removeSystemServiceModelEndpointSuccess = true;
                 }
 
                 // save the file now with the edits to the root element
@@ -294,7 +294,7 @@ namespace DictionaryTranslate
 
                 // Both flags are always true here, so this returns true whenever the load,
                 // removals and save did not throw.
-                if (removeSystemServiceModelBlock1Success && removeSystemServiceModelBlock2Success)
+                if (removeSystemServiceModelBindingSuccess && removeSystemServiceModelEndpointSuccess)
                 {
                     return true;
                 }
