@@ -103,7 +103,7 @@ namespace DictionaryTranslate.Tests
             }
             File.WriteAllText(WebConfig, File.ReadAllText(WebConfig).Replace("http://api.microsofttranslator.com/v1/Soap.svc", "http://127.0.0.1:8090/v1/Soap.svc"));
             Restarted();
-            File.Copy(Path.Combine(Site.Root, "002_DictionaryTranslate/config/pritavik_dictionaryTranslate.config"), AppIdConfig, true);
+            File.Copy(Path.Combine(Site.Root, "DictionaryTranslate/config/pritavik_dictionaryTranslate.config"), AppIdConfig, true);
             SaveAppId("my-app-id");
         }
 
